@@ -35,7 +35,7 @@ namespace Huxley.ServerLocator.Model.ServiceImplementations
             _winRegistryHelper = winRegistryHelper;
 
             #region Guard
-            Logger.Debug("Entering - ServerLocator()");
+            Logger.Debug("Leaving - ServerLocator()");
             #endregion
         }
         #endregion
@@ -92,8 +92,7 @@ namespace Huxley.ServerLocator.Model.ServiceImplementations
         public int? GetLibraryServerPortNumber()
         {
             #region Guard
-            // The log text names GetServerPortNumber even though it is the library lookup.
-            Logger.Debug("Entering - GetServerPortNumber()");
+            Logger.Debug("Entering - GetLibraryServerPortNumber()");
             #endregion
 
             try
