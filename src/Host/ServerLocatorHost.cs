@@ -28,8 +28,9 @@ namespace Huxley.ServerLocator.Model.Host
         /// </summary>
         protected override void CreateServiceHosts()
         {     
-            // Clearing first means calling StartServices again replaces the hosts instead of
-            // keeping older ones.
+            // Closing and clearing first means calling StartServices again replaces the hosts
+            // instead of dropping older ones while they are still open.
+            CloseServiceHosts();
             ServiceHosts.Clear();
 
             var serviceLocatorhost = ServiceHostFactory.CreateServiceHost<ServerLocatorServiceHost>();
