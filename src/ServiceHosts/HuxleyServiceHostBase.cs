@@ -41,7 +41,7 @@ namespace Huxley.ServerLocator.Model.ServiceHosts
         {
             Initialize(winRegistryHelper);
         }
-        #region IServiceHostFactoryStats Members
+        #region IServiceHostFaultStats Members
 		/// <summary>
 		/// Gets the max fault retries.
 		/// </summary>
@@ -52,7 +52,7 @@ namespace Huxley.ServerLocator.Model.ServiceHosts
         }
         #endregion
 
-        #region IServiceHostFactoryStats Members
+        #region IServiceHostFaultStats Members
 		/// <summary>
 		/// Gets or sets the faulted count.
 		/// </summary>
