@@ -47,7 +47,7 @@ namespace Huxley.ServerLocator.Model.Host
         }
         #endregion
 
-        #region Rituals
+        #region Start/Stop
 		/// <summary>
 		/// Starts the services.
 		/// </summary>
